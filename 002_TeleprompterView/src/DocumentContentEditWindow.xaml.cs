@@ -4,7 +4,6 @@ using System.Linq;
 using System.Windows;
 using System.Windows.Controls;
 using System.Windows.Documents;
-using DotNetFramework.Extension.ExtensionMethods;
 
 namespace Teleprompter.View
 {

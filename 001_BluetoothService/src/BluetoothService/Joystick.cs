@@ -205,3 +205,18 @@ namespace BluetoothService
         }
     }
 }
+
+namespace BluetoothService
+{
+    /// <summary>
+    /// Device capabilities for joyGetDevCaps and joyGetDevCapsW, which nothing calls; their fields
+    /// are not laid out here.
+    /// </summary>
+    public struct JOYCAPS
+    {
+    }
+
+    public struct JOYCAPSW
+    {
+    }
+}

@@ -42,6 +42,16 @@ namespace Teleprompter.View.Commons
         DispatcherTimer
     }
 
+    /// <summary>
+    /// Styles for SpeechToolbar.ShowStyle: 0 shows the full toolbar, any other value the sub
+    /// toolbar.
+    /// </summary>
+    public static class ToolbarStyle
+    {
+        public const int Normal = 0;
+        public const int Standby = 1;
+    }
+
     public enum ColorMode
     {
         None,

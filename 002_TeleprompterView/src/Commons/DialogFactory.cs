@@ -7,7 +7,7 @@ namespace Teleprompter.View.Commons
 {
     internal static class DialogFactory
     {
-        public static bool? OpenRemoveHostoryItemByFileNotExistDialog(FileItem item, Action<FileItem> onDelete, Action onClose)
+        public static bool? OpenRemoveHostoryItemByFileNotExistDialog(FileItem item, Action<FileItem> onDelete, Action onClose = null)
         {
             // A missing resource gives a null key, and the dictionary initializer would throw on
             // it.

@@ -22,7 +22,7 @@ namespace Teleprompter.View.Commons
         {
             switch (language)
             {
-                case TextLanguage.Chinese:
+                case TextLanguage.zh_CN:
                     Handler = new Text.ChineseWordWarpHandler(pixelPerDip, fontFamily, fontSize, docWidth);
                     break;
                 default:

@@ -2,7 +2,7 @@ using System;
 using System.Collections.Generic;
 using System.Linq;
 using System.Threading.Tasks;
-using Teleprompter.View.Components.DocumentTextViewer;
+using static Teleprompter.View.Components.DocumentTextViewer;
 
 namespace Teleprompter.View.Commons
 {

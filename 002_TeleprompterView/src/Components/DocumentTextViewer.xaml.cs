@@ -425,7 +425,7 @@ namespace Teleprompter.View.Components
                 var contentMaxWidth = GetTextLineContentMaxWidth();
 
                 // Line breaking follows the app language, not the text content.
-                var lang = TeleprompterView.App.Language.Equals(ZH_CN) ? TextLanguage.Chinese : TextLanguage.Other;
+                var lang = TeleprompterView.App.Language.Equals(ZH_CN) ? TextLanguage.zh_CN : TextLanguage.US;
 
                 var handler = new DocumentLineHandler(dpi, name, size, contentMaxWidth, lang);
                 contents = await handler?.HandleTaskAsync(source);

@@ -351,9 +351,9 @@ namespace Teleprompter.View.Components
                     var playerState = (PlayerState)value;
                     switch (playerState)
                     {
-                        // PlayerState.None is treated as a stop, so the toolbar goes back to
+                        // PlayerState.Stop is treated as a stop, so the toolbar goes back to
                         // showing the play button.
-                        case PlayerState.None:
+                        case PlayerState.Stop:
                             ControllerModule_OnStopCallback(value);
                             break;
                         case PlayerState.Playing:
@@ -366,7 +366,7 @@ namespace Teleprompter.View.Components
                             }
                             ControllerModule_OnPlayCallabck(viewModel.SpeechSpeed);
                             break;
-                        case PlayerState.Paused:
+                        case PlayerState.Pause:
                             ControllerModule_OnPauseCallback(value);
                             break;
                     }

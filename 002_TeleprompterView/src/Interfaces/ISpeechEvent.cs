@@ -1,5 +1,5 @@
 using System.Windows.Media;
-using Teleprompter.View.Components.DocumentTextViewer;
+using static Teleprompter.View.Components.DocumentTextViewer;
 
 namespace Teleprompter.View.Interfaces
 {

@@ -1,5 +1,3 @@
-using Prism.Events;
-using Prism.Modularity;
 using System;
 using System.Collections.Generic;
 using System.IO;
@@ -15,8 +13,8 @@ using DotNetFramework.Extension.MVCFramework;
 using DotNetFramework.Extension.MVCFramework.Services;
 using TeleprompterView;
 using Teleprompter.Models;
-using Teleprompter.Models.Generals;
 using Teleprompter.Models.ViewModels;
+using Teleprompter.View.Commons;
 using Teleprompter.View.Interfaces;
 using Button = System.Windows.Controls.Button;
 using Color = System.Windows.Media.Color;
@@ -26,11 +24,6 @@ using TabControl = System.Windows.Controls.TabControl;
 using UserControl = System.Windows.Controls.UserControl;
 using Encoding = System.Text.Encoding;
 using Window = System.Windows.Window;
-using Teleprompter.Models.Enumurators;
-using Teleprompter.View.Models;
-using Teleprompter.Utils.Extension;
-using Teleprompter.Utils.Share;
-using Teleprompter.View.Images.SVG;
 
 namespace Teleprompter.View.Pages
 {
@@ -620,12 +613,12 @@ namespace Teleprompter.View.Pages
             var value = ServicesModule<ModuleManager>.Instance.HandleMessage("ControllerModule", "BluetoothState");
             if (value is DeviceState blueToothState)
             {
-                toolbar.BluetoothState = blueToothState;
+                toolbar.BluetoothState = (ConnectionState)blueToothState;
             }
             value = ServicesModule<ModuleManager>.Instance.HandleMessage("ControllerModule", "FootSwitchState");
             if (value is DeviceState footSwitchState)
             {
-                toolbar.FootSwitchState = footSwitchState;
+                toolbar.FootSwitchState = (ConnectionState)footSwitchState;
             }
         }
 

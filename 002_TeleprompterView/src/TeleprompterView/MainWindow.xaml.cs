@@ -8,18 +8,15 @@ using System.Windows;
 using System.Windows.Controls;
 using System.Windows.Input;
 using System.Windows.Media;
-using DotNetFramework.Extension.ExtensionMethods;
 using DotNetFramework.Extension.Events;
 using DotNetFramework.Extension.MVCFramework;
 using DotNetFramework.Extension.MVCFramework.Services;
-using DotNetFramework.Extension.EventHandlerExtension;
 using Teleprompter.Models.ViewModels;
 using Teleprompter.View;
 using Teleprompter.View.Interfaces;
 using Teleprompter.View.Pages;
 using Teleprompter.View.Components;
 using Teleprompter.View.Commons;
-using Teleprompter.Utils;
 
 namespace TeleprompterView
 {

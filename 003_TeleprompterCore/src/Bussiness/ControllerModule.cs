@@ -13,8 +13,8 @@ namespace Teleprompter.Core.Bussiness
 {
     public class ControllerModule : BusinessModule, IDeviceEventHandler
     {
-        private DeviceState _bluetoothState = DeviceState.Disconected;
-        private DeviceState _footSwitchState = DeviceState.Disconected;
+        private DeviceState _bluetoothState = DeviceState.Disconnected;
+        private DeviceState _footSwitchState = DeviceState.Disconnected;
         private Dictionary<string, IController> loadedControllers = new Dictionary<string, IController>();
         private string externalControllerDirectory = "";
         private bool isEdit = false;
@@ -23,7 +23,7 @@ namespace Teleprompter.Core.Bussiness
         /// step uses the name without ".exe", as GetProcessesByName needs.
         /// </summary>
         public string BLEProcressName = "BluetoothLinstener.exe";
-        private PlayerState currentState = PlayerState.Stoped;
+        private PlayerState currentState = PlayerState.Stop;
         /// <summary>
         /// Controller names are matched by substring against these flags to decide which device
         /// state an event updates.
@@ -131,9 +131,10 @@ namespace Teleprompter.Core.Bussiness
             //启动进程
             try
             {
-                // Exited is raised only when EnableRaisingEvents is true on the process object;
-                // this handler is attached without setting it.
+                // Exited is raised only when EnableRaisingEvents is true on the process object,
+                // so it is set before the handler is attached.
                 bleProcess = System.Diagnostics.Process.Start(start);
+                bleProcess.EnableRaisingEvents = true;
                 bleProcess.Exited += BleProcess_Exited;
             }
             catch (Exception ex)
@@ -274,7 +275,7 @@ namespace Teleprompter.Core.Bussiness
                 case PlayerState.Playing:
                     currentState = PlayerState.Pause;
                     break;
-                case PlayerState.Stoped:
+                case PlayerState.Stop:
                 case PlayerState.Pause:
                     currentState = PlayerState.Playing;
                     break;
@@ -298,13 +299,13 @@ namespace Teleprompter.Core.Bussiness
             {
                 // A disconnect is reported as OnError, not Disconected, so the UI sees it as a
                 // fault.
-                _bluetoothState = isConected ? DeviceState.Conected : DeviceState.OnError;
+                _bluetoothState = isConected ? DeviceState.Connected : DeviceState.OnError;
                 Event(BluetoothStateChangedEventFlag).Invoke(_bluetoothState);
             }
             //脚踏开关
             else if (controller.Name.Contains(FOOTSWITCH_FLAGE))
             {
-                _footSwitchState = isConected ? DeviceState.Conected : DeviceState.OnError;
+                _footSwitchState = isConected ? DeviceState.Connected : DeviceState.OnError;
                 Event(FootSwitchStateChangedEventFlag).Invoke(_footSwitchState);
             }
         }
@@ -373,7 +374,7 @@ namespace Teleprompter.Core.Bussiness
         }
         public void Stop()
         {
-            currentState = PlayerState.Stoped;
+            currentState = PlayerState.Stop;
             Event("OnStop").Invoke(null);
         }
         public void SetPlaySpeed(double speed)

@@ -1,6 +1,7 @@
 using System;
 using System.Collections.Generic;
 using System.IO;
+using System.Linq;
 using System.Security.RightsManagement;
 using System.Text;
 using System.Threading.Tasks;
@@ -437,17 +438,18 @@ namespace Teleprompter.View.Pages
         /// <returns></returns>
         private async Task<Boolean> SaveTaskAsync(string savePath="")
         {
-            // The save runs on a worker thread but reads bookmarkListView and Document.Contents,
-            // which belong to the UI thread.
+            // Bookmarks and text are read here, on the UI thread that owns them; only the writing
+            // runs on a worker thread.
+            Config.Marks =  bookmarkListView.GetMarks();
+            var contents = Document.Contents?.ToList();
             return await Task.Factory.StartNew<bool>(() =>
             {
-                Config.Marks =  bookmarkListView.GetMarks();
                 // The configuration, including bookmarks, is saved for the original file even when
                 // saving to a new path.
                 ServicesModule<ModuleManager>.Instance.HandleMessage("DocumentModule", "SaveConfig", viewModel.File, Config);
                 // An empty or null path falls back to the file's current full path.
                 var path = string.IsNullOrEmpty(savePath) ? viewModel.File.FileInfo.FullName : savePath;
-                return SaveFile(path);
+                return SaveFile(path, contents);
             });
         }
 
@@ -469,14 +471,14 @@ namespace Teleprompter.View.Pages
         /// </summary>
         /// <param name="savePath"></param>
         /// <returns></returns>
-        protected virtual bool OnSaveDoc(string savePath)
+        protected virtual bool OnSaveDoc(string savePath, IEnumerable<string> contents)
         {
             var setting = new DocumentSaveSetting()
             {
                 SavePath = savePath,
                 FontSize = Config.FontSize.Size,
                 LineSpacing = Config.LineSpace,
-                Contents = Document.Contents
+                Contents = contents
             };
 
             // The module's result is unboxed to bool, so a null or non-bool reply throws.
@@ -488,37 +490,36 @@ namespace Teleprompter.View.Pages
         /// </summary>
         /// <param name="savePath"></param>
         /// <returns></returns>
-        protected virtual bool OnSaveDocx(string savePath)
+        protected virtual bool OnSaveDocx(string savePath, IEnumerable<string> contents)
         {
             var setting = new DocumentSaveSetting()
             {
                 SavePath = savePath,
                 FontSize = Config.FontSize.Size,
                 LineSpacing = Config.LineSpace,
-                Contents = Document.Contents
+                Contents = contents
             };
 
             return (bool)ServicesModule<ModuleManager>.Instance.HandleMessage("DocumentModule", "SaveDocxFile", setting);
         }
 
-        protected virtual bool OnSaveTxt(string savePath)
+        protected virtual bool OnSaveTxt(string savePath, IEnumerable<string> contents)
         {
             var setting = new DocumentSaveSetting()
             {
                 SavePath = savePath,
                 FontSize = Config.FontSize.Size,
                 LineSpacing = Config.LineSpace,
-                Contents = Document.Contents
+                Contents = contents
             };
 
             return (bool)ServicesModule<ModuleManager>.Instance.HandleMessage("DocumentModule", "SaveTxtFile", setting);
         }
 
-        private bool SaveFile(string savePath)
+        private bool SaveFile(string savePath, IEnumerable<string> contents)
         {
-            // The result stays true whatever the Save* handlers return, and ".pdf" writes nothing
-            // yet still reports success.
-            bool value = true;
+            // The result is what the module's save reports; ".pdf" is never written, so it fails.
+            bool value = false;
             var extension = Path.GetExtension(savePath);
             // The comparison is case-insensitive. An empty extension takes the default branch and
             // is saved as text.
@@ -526,18 +527,18 @@ namespace Teleprompter.View.Pages
                 {
 
                     case ".doc":
-                        OnSaveDoc(savePath);
+                        value = OnSaveDoc(savePath, contents);
                         break;
                     case ".docx":
-                        OnSaveDocx(savePath);
+                        value = OnSaveDocx(savePath, contents);
                         break;
                     case ".txt":
-                        OnSaveTxt(savePath);
+                        value = OnSaveTxt(savePath, contents);
                         break;
                     case ".pdf":
                         break;
                     default:
-                        OnSaveTxt(savePath);
+                        value = OnSaveTxt(savePath, contents);
                         break;
                 }
             OnSaved(savePath, value);
@@ -586,6 +587,14 @@ namespace Teleprompter.View.Pages
 
         private void OnApplyEditCallback(object sender, RoutedPropertyChangedEventArgs<IEnumerable<string>> e)
         {
+            // The editor is emptied for the next edit; null means nothing was edited, and the page
+            // goes back as on cancel.
+            editViewer?.ClearContent();
+            if (e.NewValue == null)
+            {
+                RefreshUI();
+                return;
+            }
             // Not awaited, so InitUI and ContentChanged run before the new content has been laid
             // out.
             Document?.UpdateContentTaskAsync(e.NewValue);

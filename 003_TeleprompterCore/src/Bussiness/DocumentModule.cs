@@ -122,8 +122,10 @@ namespace Teleprompter.Core.Bussiness
                 }
                 catch (Exception)
                 {
+                    result = false;
                 }
-                WordDoc.Close(nullobj, nullobj, nullobj);
+                // The document is null when Word could not make one.
+                WordDoc?.Close(nullobj, nullobj, nullobj);
                 WordApp.Quit(nullobj, nullobj, nullobj);
             }
             return result;
@@ -245,6 +247,8 @@ namespace Teleprompter.Core.Bussiness
                 if (item != null)
                 {
                     historyFileItems.Remove(item);
+                    // The file keeps its history item, and with its Guid its saved settings.
+                    result = item;
                 }
             }
             return result;

@@ -28,6 +28,8 @@ namespace Teleprompter.Validator
         /// </summary>
         public Validator(String key64Str, String iv64Str)
         {
+            key = Convert.FromBase64String(key64Str);
+            iv = Convert.FromBase64String(iv64Str);
         }
         /// <summary>
         /// DESC加密算法加盐

@@ -56,6 +56,8 @@ namespace Teleprompter.View
 
         internal void FullScreen()
         {
+            WindowStyle = WindowStyle.None;
+            WindowState = WindowState.Maximized;
         }
     }
 }

@@ -123,12 +123,14 @@ namespace Teleprompter.View.Pages
             // callback may run off the UI thread, so OnLoadFileCompletedCallback marshals back to
             // the dispatcher.
             viewModel = new SpeechViewerViewModel(item, OnLoadFileCompletedCallback);
-            this.DataContext = viewModel;
             documentTextViewer.Config = viewModel.Config;
             // The same control serves as both the editor and the player, so Document and Speecher
             // always refer to one object.
             Document = this.documentTextViewer;
             Speecher = this.documentTextViewer;
+            // Set last: the toolbar's bindings raise its change events at once, and their handlers
+            // use the viewer.
+            this.DataContext = viewModel;
             this.Loaded += OnLoadedCallback;
         }
 

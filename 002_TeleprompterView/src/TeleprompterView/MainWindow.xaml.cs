@@ -74,7 +74,7 @@ namespace TeleprompterView
         {
             ((FrameworkEvent<object>)ServicesModule<ModuleManager>.Instance.Event("DocumentModule", "OnOpenFile")).AddListener(OnOpenFileCallback);
             ((FrameworkEvent<object>)ServicesModule<ModuleManager>.Instance.Event("DocumentModule", "OnCloseFile")).AddListener(RemoveTabItem);
-            ((FrameworkEvent<object>)ServicesModule<ModuleManager>.Instance.Event("DocumentModule", "OnSelectedTabItem")).AddListener(OnSelectedTabItemChangedCallback);
+            ((FrameworkEvent<object>)ServicesModule<ModuleManager>.Instance.Event("ControllerModule", "OnSelectedTabItem")).AddListener(OnSelectedTabItemChangedCallback);
         }
 
         private void RemoveListenerEvents()
@@ -82,7 +82,7 @@ namespace TeleprompterView
             ((FrameworkEvent<object>)ServicesModule<ModuleManager>.Instance.Event("DocumentModule", "OnOpenFile")).RemoveListener(OnOpenFileCallback);
             ((FrameworkEvent<object>)ServicesModule<ModuleManager>.Instance.Event("DocumentModule", "OnCloseFile")).RemoveListener(RemoveTabItem);
 
-            ((FrameworkEvent<object>)ServicesModule<ModuleManager>.Instance.Event("DocumentModule", "OnSelectedTabItem")).RemoveListener(OnSelectedTabItemChangedCallback);
+            ((FrameworkEvent<object>)ServicesModule<ModuleManager>.Instance.Event("ControllerModule", "OnSelectedTabItem")).RemoveListener(OnSelectedTabItemChangedCallback);
         }
 
         private void OnLoadedCallback(object sender, RoutedEventArgs e)

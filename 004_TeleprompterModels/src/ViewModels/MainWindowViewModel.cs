@@ -99,7 +99,8 @@ namespace Teleprompter.Models.ViewModels
 
         private void ExecutePlayCommand()
         {
-            ServicesModule.Instance.HandleMessage("ControllerModule", "Play");
+            // The play takes a speed; like a controller's play, the window's passes 0.
+            ServicesModule.Instance.HandleMessage("ControllerModule", "Play", 0d);
         }
 
         private void ExecuteSetPlayStateCommand()

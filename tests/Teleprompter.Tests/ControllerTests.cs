@@ -26,6 +26,7 @@ namespace Teleprompter.Tests
         private readonly BlockingCollection<object> bluetoothStates = new BlockingCollection<object>();
         private readonly BlockingCollection<object> playStates = new BlockingCollection<object>();
         private readonly RecordingLogger logger = new RecordingLogger();
+        private BluetoothService.BluetoothService service;
 
         public ControllerTests()
         {
@@ -55,7 +56,9 @@ namespace Teleprompter.Tests
 
         public void Dispose()
         {
+            // The controllers go first, so that the listener's end reaches none of them.
             ModuleManager.Instance.Release();
+            service?.Dispose();
             LogManager.Instance.Init(null);
         }
 
@@ -65,17 +68,15 @@ namespace Teleprompter.Tests
             var pad = Path.Combine(home, "pad");
             File.WriteAllText(pad, "0 0 65535");
             Environment.SetEnvironmentVariable("JOYSTICK_STATE_FILE", pad);
-            using (var service = new BluetoothService.BluetoothService(ListenerPort))
-            {
-                service.StartWatcher();
-                var module = RegisterControllerModule(withPlugin: true);
-                Assert.Equal(DeviceState.Connected, Next(bluetoothStates));
+            service = new BluetoothService.BluetoothService(ListenerPort);
+            service.StartWatcher();
+            var module = RegisterControllerModule(withPlugin: true);
+            Assert.Equal(DeviceState.Connected, Next(bluetoothStates));
 
-                File.WriteAllText(pad, "1 1 65535");
+            File.WriteAllText(pad, "1 1 65535");
 
-                Assert.Equal(PlayerState.Playing, Next(playStates));
-                Assert.Equal(DeviceState.Connected, module.BluetoothState());
-            }
+            Assert.Equal(PlayerState.Playing, Next(playStates));
+            Assert.Equal(DeviceState.Connected, module.BluetoothState());
         }
 
         [Fact]

@@ -73,9 +73,17 @@ namespace Teleprompter.Tests
             var module = RegisterControllerModule(withPlugin: true);
             Assert.Equal(DeviceState.Connected, Next(bluetoothStates));
 
-            File.WriteAllText(pad, "1 1 65535");
+            // The listener takes the connection a moment after the controller reports it, and a
+            // press before that reaches nobody, so the button is pressed until one gets through.
+            object state = null;
+            for (int press = 0; press < 20 && state == null; press++)
+            {
+                File.WriteAllText(pad, "1 1 65535");
+                playStates.TryTake(out state, 500);
+                File.WriteAllText(pad, "0 0 65535");
+            }
 
-            Assert.Equal(PlayerState.Playing, Next(playStates));
+            Assert.Equal(PlayerState.Playing, state);
             Assert.Equal(DeviceState.Connected, module.BluetoothState());
         }
 

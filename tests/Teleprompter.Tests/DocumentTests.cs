@@ -61,6 +61,16 @@ namespace Teleprompter.Tests
         }
 
         [Fact]
+        public void NewDocxIsAWordDocumentWithNoLines()
+        {
+            var path = Path.Combine(home, "new.docx");
+
+            Assert.True((bool)Send("SaveDocxFile", new DocumentSaveSetting { SavePath = path }));
+
+            Assert.Empty(ReadAsTab(path));
+        }
+
+        [Fact]
         public void PdfIsReadOneStringAPage()
         {
             var builder = new PdfDocumentBuilder();

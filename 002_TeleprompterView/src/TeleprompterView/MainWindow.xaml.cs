@@ -11,6 +11,7 @@ using System.Windows.Media;
 using DotNetFramework.Extension.Events;
 using DotNetFramework.Extension.MVCFramework;
 using DotNetFramework.Extension.MVCFramework.Services;
+using Teleprompter.Models;
 using Teleprompter.Models.ViewModels;
 using Teleprompter.View;
 using Teleprompter.View.Interfaces;
@@ -711,9 +712,13 @@ namespace TeleprompterView
                 var file_path = dialog.FileName;
                 try
                 {
-                    // Creates an empty file and closes the handle right away, so the file exists
-                    // and is not locked when the document module opens it.
-                    File.Create(file_path).Close();
+                    // A new .docx is an empty Word document, written by the document module; any
+                    // other file is created empty and its handle closed right away, so the file
+                    // exists and is not locked when the document module opens it.
+                    if (Path.GetExtension(file_path).ToLower() == ".docx")
+                        ServicesModule<ModuleManager>.Instance.HandleMessage("DocumentModule", "SaveDocxFile", new DocumentSaveSetting { SavePath = file_path });
+                    else
+                        File.Create(file_path).Close();
                     var fileItem = new FileItem(file_path);
                     // The history entry is added before the open, so the opened file already has
                     // its entry in the history list.

@@ -159,6 +159,7 @@ namespace Teleprompter.Tests
             config.DocWidth = 7;
             config.PlaySpeed = 1.5;
             config.Progress = 0.25f;
+            config.ViewPosition = 70;
 
             Send("SaveConfig", item, config);
             var loaded = ((ModuleEventArgs<FileConfigInfo>)Send("LoadConfig", item)).Result;
@@ -168,8 +169,9 @@ namespace Teleprompter.Tests
             Assert.Equal(40, loaded.FontSize.Size);
             Assert.Equal(config.FontColor, loaded.FontColor);
             Assert.Equal(config.BackgroundColor, loaded.BackgroundColor);
-            Assert.Equal((6d, 7d, 1.5, 0.25f), (loaded.LineSpace, loaded.DocWidth, loaded.PlaySpeed, loaded.Progress));
-            Assert.Equal(40, new SpeechViewerViewModel(item, lines => { }).SpeechToolbarData.SelectedFontSize.Size);
+            Assert.Equal((6d, 7d, 1.5, 0.25f, 70d), (loaded.LineSpace, loaded.DocWidth, loaded.PlaySpeed, loaded.Progress, loaded.ViewPosition));
+            var toolbar = new SpeechViewerViewModel(item, lines => { }).SpeechToolbarData;
+            Assert.Equal((40d, 6d, 70), (toolbar.SelectedFontSize.Size, toolbar.LineSpacing, toolbar.ViewPosition));
         }
 
         [Fact]

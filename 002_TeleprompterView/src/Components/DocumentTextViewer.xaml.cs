@@ -309,6 +309,8 @@ namespace Teleprompter.View.Components
                     textItemsControl.Items.Add(textLineItem);
                 }
 
+                SetLineSpacing(Config.LineSpace);
+
                 OnLoadCompleted();
             }));
         }
@@ -563,7 +565,7 @@ namespace Teleprompter.View.Components
         public void SetLineSpacing(double lineSpacing)
         {
             // Only the bottom margin carries the spacing. It applies to the items present now;
-            // lines added by a later load start without it.
+            // a load applies Config.LineSpace to the lines it adds.
             var thickness = new Thickness(0, 0, 0, lineSpacing);
 
             foreach (TextLineItem item in textItemsControl.Items)

@@ -634,12 +634,14 @@ namespace Teleprompter.View.Pages
         }
 
         /// <summary>
-        /// Once the text viewer has content: show the toolbar and layout, refresh the device
-        /// states, and re-apply the stored bookmarks onto the rendered lines.
+        /// Once the text viewer has content: show the toolbar and layout, place the view-position
+        /// marker (the masker has its height only now), refresh the device states, and re-apply
+        /// the stored bookmarks onto the rendered lines.
         /// </summary>
         private void DocumentTextViewer_OnLoadCompletedCallback(object sender, RoutedEventArgs e)
         {
             RefreshUI();
+            Speecher.SetViewSignPosition(Config.ViewPosition);
             GetDevicesState();
             UpdateBookmarks(bookmarkListView.GetMarks());
         }

@@ -46,6 +46,7 @@ namespace Teleprompter.Models.ViewModels
             SpeechToolbarData = new SpeechToolbarViewModel()
             {
                 LineSpacing = Config.LineSpace,
+                ViewPosition = (int)Config.ViewPosition,
                 DocumentWidhtSpacing = Config.DocWidth,
                 SpeechSpeed = Config.PlaySpeed
             };

@@ -1,3 +1,4 @@
+using System.ComponentModel;
 using System.Windows;
 using System.Windows.Controls;
 using Teleprompter.Models;
@@ -18,6 +19,12 @@ namespace Teleprompter.View
         public ISpeechable Speecher;
         public IDocumentEditable<BookmarkItemViewModel> Document;
         public ISpeechEvent linstener { get; set; }
+
+        /// <summary>
+        /// False until the observer closes the window: before that a user's close only hides it,
+        /// since a closed window cannot be shown again.
+        /// </summary>
+        public bool CanClose { get; set; }
 
         public TeleprompterWindow()
         {
@@ -42,6 +49,16 @@ namespace Teleprompter.View
                     Clear();
                 }
             }
+        }
+
+        protected override void OnClosing(CancelEventArgs e)
+        {
+            if (!CanClose)
+            {
+                e.Cancel = true;
+                Hide();
+            }
+            base.OnClosing(e);
         }
 
         public void Clear()

@@ -462,12 +462,14 @@ namespace Teleprompter.View.Commons
 
         /// <summary>
         /// Closed windows stay in the list; a closed WPF window cannot be shown again, so
-        /// ClearWindows also empties the list after closing.
+        /// ClearWindows also empties the list after closing. Only this close really closes a
+        /// window; a user's close hides it.
         /// </summary>
         public void CloseWindows()
         {
             foreach (var window in Teleprompters)
             {
+                window.CanClose = true;
                 window.Close();
             }
             isVisibilty = false;

@@ -363,7 +363,9 @@ namespace TeleprompterView
                 }
 
                 // Switching to a document tab brings back the teleprompter window only if the user
-                // had it turned on; a non-document selection always hides it.
+                // had it turned on; a non-document selection always hides it. The windows are
+                // hidden first, so that showing them again gives them this tab's config and text.
+                HidenTeleprompterWindow();
                 SetTeleprompterWindowVisibility(this.isShowTelepromWin);
             }
             else

@@ -12,9 +12,8 @@ namespace Teleprompter.View.Extension
         public static Vector GetItemControlItemPositionByIndex<T>(this ItemsControl control,int index) where T: Visual
         {
             Vector positon = default(Vector);
-            // An index past the end makes GetItemAt throw; an item that is not a T gives a zero
-            // vector.
-            if(control.Items.GetItemAt(index) is T item)
+            // An index past the end, or an item that is not a T, gives a zero vector.
+            if(index < control.Items.Count && control.Items.GetItemAt(index) is T item)
             {
                 positon = VisualTreeHelper.GetOffset(item);
             }

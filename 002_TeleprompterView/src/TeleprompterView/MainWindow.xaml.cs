@@ -76,6 +76,7 @@ namespace TeleprompterView
             ((FrameworkEvent<object>)ServicesModule<ModuleManager>.Instance.Event("DocumentModule", "OnOpenFile")).AddListener(OnOpenFileCallback);
             ((FrameworkEvent<object>)ServicesModule<ModuleManager>.Instance.Event("DocumentModule", "OnCloseFile")).AddListener(RemoveTabItem);
             ((FrameworkEvent<object>)ServicesModule<ModuleManager>.Instance.Event("ControllerModule", "OnSelectedTabItem")).AddListener(OnSelectedTabItemChangedCallback);
+            GlobalEvents.LanguageChanged.AddListener(OnLanguageChangedCallback);
         }
 
         private void RemoveListenerEvents()
@@ -84,9 +85,18 @@ namespace TeleprompterView
             ((FrameworkEvent<object>)ServicesModule<ModuleManager>.Instance.Event("DocumentModule", "OnCloseFile")).RemoveListener(RemoveTabItem);
 
             ((FrameworkEvent<object>)ServicesModule<ModuleManager>.Instance.Event("ControllerModule", "OnSelectedTabItem")).RemoveListener(OnSelectedTabItemChangedCallback);
+            GlobalEvents.LanguageChanged.RemoveListener(OnLanguageChangedCallback);
         }
 
         private void OnLoadedCallback(object sender, RoutedEventArgs e)
+        {
+            titleTb.Text = GetRemainingServicedaysString();
+        }
+
+        /// <summary>
+        /// App's listener, added at start before this one, has already taken the new language.
+        /// </summary>
+        private void OnLanguageChangedCallback(string language)
         {
             titleTb.Text = GetRemainingServicedaysString();
         }

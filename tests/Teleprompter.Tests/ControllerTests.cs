@@ -3,6 +3,7 @@ using System.Collections.Concurrent;
 using System.IO;
 using System.Net;
 using System.Net.Sockets;
+using System.Threading;
 using System.Windows.Forms;
 using DotNetFramework.Extension.MVCFramework;
 using DotNetFramework.Extension.MVCFramework.Services;
@@ -75,12 +76,14 @@ namespace Teleprompter.Tests
 
             // The listener takes the connection a moment after the controller reports it, and a
             // press before that reaches nobody, so the button is pressed until one gets through.
+            // The pad is polled only for changes, so each release is held for a few poll periods.
             object state = null;
             for (int press = 0; press < 20 && state == null; press++)
             {
                 File.WriteAllText(pad, "1 1 65535");
                 playStates.TryTake(out state, 500);
                 File.WriteAllText(pad, "0 0 65535");
+                Thread.Sleep(4 * BluetoothService.BluetoothService.PollPeriod);
             }
 
             Assert.Equal(PlayerState.Playing, state);

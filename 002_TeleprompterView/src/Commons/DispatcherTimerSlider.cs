@@ -21,9 +21,9 @@ namespace Teleprompter.View.Commons
         {
             get
             {
-                // With a speed of 2 and an interval of 3, one step is 6, and the remaining-steps
-                // figure divides by this.
-                return SlideSpeed * TimerInterval;
+                // Each tick moves the content by the speed, whatever the interval, and the
+                // remaining-steps figure divides by this.
+                return SlideSpeed;
             }
         }
 

@@ -90,9 +90,9 @@ namespace Teleprompter.View.Commons
         public virtual void ScrollToHorizontalLine(int index, double horizontalOffset)
         {
             Reset();
-            // The left and right padding use ActualHeight, and the position uses the item's Y.
-            Control.Padding = new Thickness(Viewer.ActualHeight, 0, Viewer.ActualHeight, 0);
-            double presetHeight = Control.GetItemControlItemPositionByIndex<TItem>(index).Y + Control.Padding.Left;
+            // The left and right padding use the viewer's width, and the position uses the item's X.
+            Control.Padding = new Thickness(Viewer.ActualWidth, 0, Viewer.ActualWidth, 0);
+            double presetHeight = Control.GetItemControlItemPositionByIndex<TItem>(index).X + Control.Padding.Left;
             presetHeight -= horizontalOffset;
             if (presetHeight <= 0) presetHeight = 0;
             Viewer?.ScrollToHorizontalOffset(presetHeight);

@@ -320,11 +320,11 @@ namespace Teleprompter.View.Commons
                 }
             }
 
-            if (Teleprompters.Count > 0)
+            if (index > 0)
             {
-                // The one-shot activation handler goes on the last window in the list, which may
-                // be a surplus window rather than the last one placed on a screen.
-                Teleprompters[Teleprompters.Count - 1].Activated += OnLastWindowActivatedCallback;
+                // The one-shot activation handler goes on the last window placed on a screen, not
+                // on a hidden surplus window that is never activated.
+                Teleprompters[index - 1].Activated += OnLastWindowActivatedCallback;
             }
             isVisibilty = true;
         }
@@ -352,13 +352,14 @@ namespace Teleprompter.View.Commons
 
                     var window = Teleprompters[index];
                     ResetWindow(window, displays[i].Bounds);
+                    window.SetConfig(config);
                     index += 1;
                 }
             }
 
-            if (Teleprompters.Count > 0)
+            if (index > 0)
             {
-                Teleprompters[Teleprompters.Count - 1].Activated += OnLastWindowActivatedCallback;
+                Teleprompters[index - 1].Activated += OnLastWindowActivatedCallback;
             }
             isVisibilty = true;
         }
@@ -461,9 +462,9 @@ namespace Teleprompter.View.Commons
         }
 
         /// <summary>
-        /// Closed windows stay in the list; a closed WPF window cannot be shown again, so
-        /// ClearWindows also empties the list after closing. Only this close really closes a
-        /// window; a user's close hides it.
+        /// Closed windows leave the list, since a closed WPF window cannot be shown again; the next
+        /// ShowWindows makes new ones. Only this close really closes a window; a user's close
+        /// hides it.
         /// </summary>
         public void CloseWindows()
         {
@@ -472,6 +473,7 @@ namespace Teleprompter.View.Commons
                 window.CanClose = true;
                 window.Close();
             }
+            Teleprompters.Clear();
             isVisibilty = false;
         }
 

@@ -89,7 +89,9 @@ namespace Teleprompter.View.Commons
                             }
                             else
                             {
-                                wordBankList.Remove(wordBankStr[i + 1]);
+                                // The word just added is the last one; Remove would take an
+                                // earlier copy of the same word.
+                                wordBankList.RemoveAt(wordBankList.Count - 1);
                             }
 
                         }

@@ -40,6 +40,7 @@ namespace Teleprompter.View.Components
             // editing; enabling it here unlocks it, and selecting all text lets typing replace the
             // whole name.
             nameTextbox.IsEnabled = true;
+            nameTextbox.Focus();
             nameTextbox.Select(0, nameTextbox.Text.Length);
         }
 

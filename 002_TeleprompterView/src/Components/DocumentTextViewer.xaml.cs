@@ -648,6 +648,7 @@ namespace Teleprompter.View.Components
                 SetDocumentBackgroundColor(Config.BackgroundColor);
                 SetDocumentWidthSpacing(Config.DocWidth);
 
+                bool refreshed = false;
                 if (contents != null && contents.Any())
                 {
                     var newContents = await HandleTextContents(contents);
@@ -657,15 +658,17 @@ namespace Teleprompter.View.Components
                         var itemViewModles = ContentsToItems(newContents);
 
                         OnRefreshedContentCallback(itemViewModles);
+                        refreshed = true;
 
                         ContentUpdated?.Invoke(newContents);
                     }
                 }
 
-                // Runs even when the contents are empty or processing produced nothing, so
-                // listeners always get LoadCompleted after an update. When lines were loaded it
-                // fires a second time from the queued callback.
-                Dispatcher.Invoke(new Action(OnLoadCompleted));
+                // Raised here only when the contents are empty or processing produced nothing, so
+                // listeners always get LoadCompleted once after an update; when lines were loaded,
+                // the queued callback raises it after adding them.
+                if (!refreshed)
+                    Dispatcher.Invoke(new Action(OnLoadCompleted));
 
                 // Cleared only on the normal path. If an exception escapes above, the flag stays 1
                 // and every later update is skipped.

@@ -514,12 +514,9 @@ namespace Teleprompter.View.Components
 
         private void ControllerModule_OnFootSwitchStateChangedCallback(object value)
         {
+            // Taken even while the toolbar is hidden, so it shows the current state when shown.
             this.Dispatcher.BeginInvoke(new Action(() => 
             { 
-                if (!this.IsVisible)
-                {
-                    return;
-                }
                 // DeviceState is cast straight to ConnectionState, so the two enums must keep
                 // matching underlying values.
                 if (value is DeviceState)
@@ -532,12 +529,9 @@ namespace Teleprompter.View.Components
 
         private void ControllerModule_OnBluetoothStateChangedCallback(object value)
         {
+            // Taken even while the toolbar is hidden, so it shows the current state when shown.
             this.Dispatcher.BeginInvoke(new Action(() => 
             {
-                if (!this.IsVisible)
-                {
-                    return;
-                }
                 // DeviceState is cast straight to ConnectionState; keep the numeric values of the
                 // two enums matched.
                 if (value is DeviceState)

@@ -19,9 +19,8 @@ namespace Teleprompter.View.Components
             InitializeComponent();
             this.viewModel = viewModel;
             this.DataContext = viewModel;
-            // Wrapping the delegate's Invoke throws right here if the callback is null, so the
-            // null checks in the handlers never fire.
-            this.onCheckedStateChanged = onCheckedStateChanged.Invoke;
+            // The callback may be null; the handlers check for it.
+            this.onCheckedStateChanged = onCheckedStateChanged;
         }
 
         private void OnUnchecked(object sender, RoutedEventArgs e)

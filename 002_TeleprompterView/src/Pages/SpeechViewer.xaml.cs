@@ -335,14 +335,16 @@ namespace Teleprompter.View.Pages
         }
 
         /// <summary>
-        /// Call this before discarding the page. Only the bookmark-line listener is removed here.
-        /// The skip-line and mouse-standby listeners added in the constructor stay registered.
+        /// Call this before discarding the page: it removes the listeners added in the
+        /// constructor.
         /// </summary>
         internal void Release()
         {
             Document.Clear();
             toolbar?.Release();
             ((FrameworkEvent<object>)ServicesModule<ModuleManager>.Instance.Event("ControllerModule", "OnToBookmarkLine")).RemoveListener(OnToBookmarkLineCallback);
+            ((FrameworkEvent<object>)ServicesModule<ModuleManager>.Instance.Event("ControllerModule", "OnSkip")).RemoveListener(OnOnSkipLineCallback);
+            App.MouseStandbyEvent.RemoveListener(OnMouseStandbyCallback);
         }
 
         internal void SetTextViewDisplayMode(DocumentTransformMode mode)

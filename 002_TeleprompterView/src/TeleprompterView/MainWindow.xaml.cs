@@ -108,9 +108,10 @@ namespace TeleprompterView
 
         private void OnSelectedTabItemChangedCallback(object value)
         {
-            if (value is int hashcode)
+            // The controller module sends a tab index.
+            if (value is int index)
             {
-                SelectedTabItemByIndex(hashcode);
+                SelectedTabItemByIndex(index);
             }
         }
 
@@ -739,6 +740,7 @@ namespace TeleprompterView
                 }
                 catch (Exception e)
                 {
+                    MessageBox.Show(e.Message);
                 }
             }
         }

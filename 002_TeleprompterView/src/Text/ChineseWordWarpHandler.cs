@@ -47,7 +47,7 @@ namespace Teleprompter.View.Text
                     if (i2 >= len2)
                     {
                         i2 = len2;
-                        number = len -i;
+                        number = len2 - i;
                     }
                     i = i2;
                     stringBuilder.RemoveTail(number);

@@ -15,14 +15,15 @@ namespace Teleprompter.Models
         using Prism.Mvvm;
 
         /// <summary>
-        /// One bookmark on a script line; the Json-ignored fields keep UI state out of saved
+        /// One bookmark on a script line. IsChecked is saved with it, since a reopened script's
+        /// lines show their bookmarks by it; the Json-ignored members keep UI state out of saved
         /// configs.
         /// </summary>
         public class BookmarkItemViewModel:BindableBase
         {
             /// <summary>
-            /// The attribute has no effect on a private field by default, so this value is not
-            /// saved either way.
+            /// The attribute has no effect on a private field by default; the value is saved through
+            /// IsChecked.
             /// </summary>
             [JsonIgnore] private bool? _isChecked = false;
 
@@ -63,6 +64,7 @@ namespace Teleprompter.Models
                 }
             }
 
+            [JsonIgnore]
             public bool? IsEnabled
             {
                 get { return _isEnabled; }
@@ -172,11 +174,11 @@ namespace Teleprompter.Models
             /// <param name="state"></param>
             internal void SetMarkState(int linNumber, bool state)
             {
-                // Adding a mark numbers it Count + 1; after removals this can repeat an existing
-                // id, e.g. marks 1,2,3, remove 2, add gives a second 3.
+                // Adding a mark numbers it one past the highest id, so ids stay unique after
+                // removals, e.g. marks 1,2,3, remove 2, add gives 4.
                 if (state)
                 {
-                    var id = MarksTrack.Count + 1;
+                    var id = MarksTrack.Select(mark => mark.Id).DefaultIfEmpty().Max() + 1;
                     MarksTrack.Add(new BookmarkItemViewModel(id, linNumber, string.Format("Bookmark_{0}", id)));
                 }
                 else

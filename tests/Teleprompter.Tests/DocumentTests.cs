@@ -1,3 +1,4 @@
+using System;
 using System.Collections.Generic;
 using System.IO;
 using System.Linq;
@@ -36,7 +37,8 @@ namespace Teleprompter.Tests
             (bool)Send(method, new DocumentSaveSetting { SavePath = path, FontSize = 20, LineSpacing = 1, Contents = Script });
 
         /// <summary>
-        /// Opens the file as a tab does: its view model loads the content through the module.
+        /// Opens the file as a tab does: its view model loads the content through the module. The
+        /// file is gone before the lines are looked at, as the load has read it in full.
         /// </summary>
         private static List<string> ReadAsTab(string path)
         {
@@ -44,6 +46,7 @@ namespace Teleprompter.Tests
             var viewModel = new SpeechViewerViewModel(new FileItem(path), lines => loaded.SetResult(lines));
             viewModel.LoadFileContentCommand.Execute();
             Assert.True(loaded.Task.Wait(10000));
+            File.Delete(path);
             return loaded.Task.Result.ToList();
         }
 
@@ -84,18 +87,39 @@ namespace Teleprompter.Tests
         }
 
         [Fact]
-        public async Task UnknownExtensionReadsAsNull()
+        public async Task UnknownExtensionOrUnreadableFileReadsAsNull()
         {
             var path = Path.Combine(home, "script.rtf");
             File.WriteAllText(path, "text");
+            var missing = Path.Combine(home, "missing.txt");
 
             Assert.Null(await (Task<IEnumerable<string>>)Send("ReadFileTaskAsync", path));
+            Assert.Null(await (Task<IEnumerable<string>>)Send("ReadFileTaskAsync", missing));
+            var read = new TaskCompletionSource<IEnumerable<string>>();
+            Send("ReadFileAsync", missing, (Action<IEnumerable<string>>)read.SetResult);
+            Assert.True(read.Task.Wait(10000));
+            Assert.Null(read.Task.Result);
         }
 
         [Fact]
         public void FailedWordSaveIsReported()
         {
             Assert.False(Save("SaveDocFile", Path.Combine(home, "missing folder", "script.doc")));
+        }
+
+        [Fact]
+        public async Task TabModelSavesWordAndReportsPdfAsNotSaved()
+        {
+            var item = new FileItem(Path.Combine(home, "script.txt"));
+            var tab = new SpeechViewViewModel(item, lines => { });
+            tab.DocumentTextViwer.RefreshContents(Script);
+            var docx = Path.Combine(home, "copy.docx");
+
+            Assert.True(await tab.SaveAsync(docx));
+            Assert.False(await tab.SaveAsync(Path.Combine(home, "copy.pdf")));
+
+            Assert.Equal(docx, item.FileInfo.FullName);
+            Assert.Equal(Script, ReadAsTab(docx));
         }
 
         [Fact]
@@ -127,6 +151,16 @@ namespace Teleprompter.Tests
             var loaded = ((List<FileItem>)Send("GetHistoryItems")).Single();
             Assert.Equal(item, loaded);
             Assert.Equal(item.Guid, loaded.Guid);
+        }
+
+        [Fact]
+        public void CorruptedHistoryIsReadAsEmpty()
+        {
+            File.WriteAllText(Path.Combine(DocumentModule.GetProgramDataFolderFromRoaming("Desview"), DocumentModule.HistroyFileName), "[{\"FileName\":");
+
+            ModuleManager.Instance.Register(new DocumentModule());
+
+            Assert.Empty((List<FileItem>)Send("GetHistoryItems"));
         }
 
         [Fact]

@@ -393,9 +393,8 @@ namespace Teleprompter.Core.Bussiness
         }
         public void SwitchPlayState()
         {
-            if (currentState != PlayerState.Playing)
-                return;
-            currentState = PlayerState.Playing;
+            // Playing becomes Pause; Stop or Pause becomes Playing.
+            currentState = currentState == PlayerState.Playing ? PlayerState.Pause : PlayerState.Playing;
             SwitchPlayState(currentState);
         }
 

@@ -184,7 +184,15 @@ namespace Teleprompter.Core.Bussiness
                 return root;
             }
             string context = File.ReadAllText(path);
-            List<FileItemHistory> history = JsonConvert.DeserializeObject<List<FileItemHistory>>(context);
+            List<FileItemHistory> history = null;
+            try
+            {
+                history = JsonConvert.DeserializeObject<List<FileItemHistory>>(context);
+            }
+            catch (Exception)
+            {
+                // A corrupted or partly written history is read as an empty one.
+            }
             if (history == null || history.Count <= 0)
                 return root;
             for (int i = 0; i < history.Count; i++)
@@ -341,14 +349,26 @@ namespace Teleprompter.Core.Bussiness
 
         #region event handler
 
+        /// <summary>
+        /// A file that cannot be read, for example a missing or locked one, is logged and gives
+        /// null, as a file of an unknown type does.
+        /// </summary>
         public async Task<IEnumerable<string>> ReadFileTaskAsync(string filePath)
         {
-            var content = await DocumentReader.ReadFileAsync(filePath);
+            IEnumerable<string> content = null;
+            try
+            {
+                content = await DocumentReader.ReadFileAsync(filePath);
+            }
+            catch (Exception e)
+            {
+                ServicesModule<LogManager>.Instance.Error("Read File Failed!(" + e.Message + ")");
+            }
             return content;
         }
         public async void ReadFileAsync(string filePath, Action<IEnumerable<string>> onCompleted)
         {
-            var content = await DocumentReader.ReadFileAsync(filePath);
+            var content = await ReadFileTaskAsync(filePath);
             onCompleted?.Invoke(content);
         }
 

@@ -17,21 +17,21 @@ namespace Teleprompter.Core.Common
     {
         /// <summary>
         /// The token is only checked before the task starts; once ReadFile is running it is not
-        /// cancelled.
+        /// cancelled. The file is read in full on the task, so the result is a list.
         /// </summary>
         public static Task<IEnumerable<string>> ReadFileAsync(string file, CancellationToken token)
         {
-            return Task.Run(() =>
+            return Task.Run<IEnumerable<string>>(() =>
             {
-                return ReadFile(file);
+                return ReadFile(file)?.ToList();
             }, token);
         }
 
         public static Task<IEnumerable<string>> ReadFileAsync(string file)
         {
-            return Task.Run(() =>
+            return Task.Run<IEnumerable<string>>(() =>
             {
-                return ReadFile(file);
+                return ReadFile(file)?.ToList();
             });
         }
 
@@ -64,8 +64,8 @@ namespace Teleprompter.Core.Common
         }
 
         /// <summary>
-        /// This is an iterator, so Word starts only when enumeration begins, and Close and Quit at
-        /// the end run only if the caller enumerates to the end.
+        /// This is an iterator, so Word starts only when enumeration begins; Close and Quit run
+        /// when it ends, is stopped early or throws.
         /// </summary>
         public static IEnumerable<string> ReadWordFromDoc(string file)
         {
@@ -98,17 +98,23 @@ namespace Teleprompter.Core.Common
                 yield break;
             }
 
-            foreach (Microsoft.Office.Interop.Word.Paragraph paragraph in doc.Paragraphs)
+            try
             {
-                // Trimming removes the paragraph mark that Word puts at the end of each range, and
-                // blank paragraphs are skipped.
-                var lines = paragraph.Range.Text.Trim();
-                if (string.IsNullOrEmpty(lines))
-                    continue;
-                yield return lines;
+                foreach (Microsoft.Office.Interop.Word.Paragraph paragraph in doc.Paragraphs)
+                {
+                    // Trimming removes the paragraph mark that Word puts at the end of each range,
+                    // and blank paragraphs are skipped.
+                    var lines = paragraph.Range.Text.Trim();
+                    if (string.IsNullOrEmpty(lines))
+                        continue;
+                    yield return lines;
+                }
             }
-            doc?.Close(ref nothing, ref nothing, ref nothing);
-            word?.Quit(ref nothing, ref nothing, ref nothing);
+            finally
+            {
+                doc?.Close(ref nothing, ref nothing, ref nothing);
+                word?.Quit(ref nothing, ref nothing, ref nothing);
+            }
         }
 
         /// <summary>
@@ -135,21 +141,27 @@ namespace Teleprompter.Core.Common
 
         /// <summary>
         /// Yields one string per page, not per line; pages with no text are skipped and page
-        /// numbers start at 1.
+        /// numbers start at 1. The reader is closed however the enumeration ends.
         /// </summary>
         static IEnumerable<string> ReadPdf(string file)
         {
             iText.text.pdf.PdfReader reader = new iText.text.pdf.PdfReader(file);
-            int num = reader.NumberOfPages;
-            for (int i = 1; i <= num; i++)
+            try
             {
-                string content = PdfTextExtractor.GetTextFromPage(reader, i);
-                if (!string.IsNullOrEmpty(content))
+                int num = reader.NumberOfPages;
+                for (int i = 1; i <= num; i++)
                 {
-                    yield return content;
+                    string content = PdfTextExtractor.GetTextFromPage(reader, i);
+                    if (!string.IsNullOrEmpty(content))
+                    {
+                        yield return content;
+                    }
                 }
             }
-            reader.Close();
+            finally
+            {
+                reader.Close();
+            }
         }
     }
 

@@ -151,8 +151,9 @@ namespace Teleprompter.Models.ViewModels
         private async void ExecuteLoadFileCommand()
         {
             IEnumerable<string> lines = await (Task<IEnumerable<string>>)ServicesModule.Instance.HandleMessage("DocumentModule", "ReadFileTaskAsync", file.FileInfo.FullName);
-            // An empty file never invokes the callback, so the view keeps its previous content.
-            if (lines.Any())
+            // An empty or unreadable file never invokes the callback, so the view keeps its
+            // previous content.
+            if (lines != null && lines.Any())
             {
                 onLoadFileConntentCompleted?.Invoke(lines);
             }
@@ -177,11 +178,11 @@ namespace Teleprompter.Models.ViewModels
         /// </summary>
         public async Task<bool> SaveAsync(string savePath = "")
         {
-            // The save runs on a pool thread while MarksTrack and the text viewer lines are read
-            // there.
+            // The bookmarks are taken here, on the caller's thread that changes them; the save runs
+            // on a pool thread, where the text viewer lines are read.
+            config.Marks = MarksTrack?.ToList() ?? null;
             return await Task.Factory.StartNew(() =>
             {
-                config.Marks = MarksTrack?.ToList() ?? null;
                 ServicesModule.Instance.HandleMessage("DocumentModule", "SaveConfig", file, config);
                 string fullName = string.IsNullOrEmpty(savePath) ? file.FileInfo.FullName : savePath;
                 return SaveFile(fullName);
@@ -204,12 +205,12 @@ namespace Teleprompter.Models.ViewModels
         {
             List<string> lines = DocumentTextViwer.GetLineTexts();
             // The handler result is unboxed to bool, so a null or non-bool reply throws.
-            return (bool)ServicesModule.Instance.HandleMessage("DocumentModule", "SaveDocFile", savePath, config.FontSize.Size, config.LineSpace, lines);
+            return (bool)ServicesModule.Instance.HandleMessage("DocumentModule", "SaveDocFile", new DocumentSaveSetting { SavePath = savePath, FontSize = config.FontSize.Size, LineSpacing = config.LineSpace, Contents = lines });
         }
         protected virtual bool OnSaveDocx(string savePath)
         {
             List<string> lines = DocumentTextViwer.GetLineTexts();
-            return (bool)ServicesModule.Instance.HandleMessage("DocumentModule", "SaveDocxFile", savePath, config.FontSize.Size, config.LineSpace, lines);
+            return (bool)ServicesModule.Instance.HandleMessage("DocumentModule", "SaveDocxFile", new DocumentSaveSetting { SavePath = savePath, FontSize = config.FontSize.Size, LineSpacing = config.LineSpace, Contents = lines });
         }
         protected virtual bool OnSaveTxt(string savePath)
         {
@@ -249,9 +250,9 @@ namespace Teleprompter.Models.ViewModels
                 case ".txt":
                     success = OnSaveTxt(savePath);
                     break;
-                // A ".pdf" path writes nothing but still reports success, so OnSaved repoints the
-                // file to that path.
+                // A ".pdf" path is never written, so it fails and the file keeps its path.
                 case ".pdf":
+                    success = false;
                     break;
                 // Unknown extensions are written as plain text.
                 default:

@@ -23,7 +23,7 @@ namespace Teleprompter.Models.ViewModels
         }
         public TextViewModel()
         {
-            // Listeners are added on construction and removed only in the finalizer.
+            // Listeners are added on construction and removed by Release.
             LintenerEvents();
 
             TestData();
@@ -40,9 +40,15 @@ namespace Teleprompter.Models.ViewModels
 
         /// <summary>
         /// The finalizer runs on the finalizer thread at an unknown time. If the event holds these
-        /// delegates, this object stays reachable, so the finalizer may never run.
+        /// delegates, this object stays reachable, so the finalizer may never run: call Release
+        /// when the view model is discarded.
         /// </summary>
         ~TextViewModel()
+        {
+            RemoveListenerEvents();
+        }
+
+        public void Release()
         {
             RemoveListenerEvents();
         }

@@ -18,12 +18,14 @@ namespace BluetoothLinstener
                 controller = new BluetoothService.BluetoothService(port);
                 AppDomain.CurrentDomain.ProcessExit += CurrentDomain_ProcessExit;
                 controller.StartWatcher();
-                // Blocks until console input arrives; any exception above ends Main silently.
+                // Blocks until console input arrives; an exception above is written to the error
+                // output and ends the process with exit code 1.
                 Console.Read();
             }
-            catch (Exception)
+            catch (Exception e)
             {
-
+                Console.Error.WriteLine(e.Message);
+                Environment.ExitCode = 1;
             }
         }
 

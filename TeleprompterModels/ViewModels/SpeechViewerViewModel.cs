@@ -61,7 +61,7 @@ namespace Teleprompter.Models.ViewModels
         }
         private int FontSizeToIndex(double fontSize)
         {
-            int index = (int)(fontSize / 10.0) - 1;
+            int index = (int)(fontSize / SpeechToolbarViewModel.FontSizeTransition) - 1;
             // Sizes below 10 are clamped to the first entry, size 10.
             if (index < 0)
             {

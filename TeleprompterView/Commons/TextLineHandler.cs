@@ -39,7 +39,7 @@ namespace Teleprompter.View.Commons
             {
                 // lineMaxWidth is truncated to an int and used as a character count, not as
                 // pixels; for example 40.9 becomes 40 characters.
-                array.AddRange(WordWrap(line, (int)lineMaxWidth,4));
+                array.AddRange(WordWrap(line, (int)lineMaxWidth, DocumentLineHandler.TabSize));
             }
             return array;
            
@@ -51,7 +51,7 @@ namespace Teleprompter.View.Commons
 
             foreach (var line in lines)
             {
-                array.AddRange(WordWrap(line, (int)lineMaxWidth, 4));
+                array.AddRange(WordWrap(line, (int)lineMaxWidth, DocumentLineHandler.TabSize));
             }
             return array;
 
@@ -112,7 +112,7 @@ namespace Teleprompter.View.Commons
         /// yields at least one result, so an empty paragraph gives one empty string; MaxWidth of
         /// zero or less gives nothing.
         /// </summary>
-        public static IEnumerable<string> WordWrap(string paragraph, int MaxWidth, int tabSize = 4)
+        public static IEnumerable<string> WordWrap(string paragraph, int MaxWidth, int tabSize = DocumentLineHandler.TabSize)
         {
             if (MaxWidth <= 0) yield break;
             var lines = paragraph.Replace("\t", new string(' ', tabSize))

@@ -543,12 +543,12 @@ namespace Teleprompter.View.Components
         }
 
         /// <summary>
-        /// A style of 0 shows the full toolbar. Any other value shows the sub toolbar instead. The
-        /// two are never visible at the same time.
+        /// ToolbarStyle.Normal shows the full toolbar. Any other value shows the sub toolbar
+        /// instead. The two are never visible at the same time.
         /// </summary>
         public void ShowStyle(int style)
         {
-            if (style == 0)
+            if (style == ToolbarStyle.Normal)
             {
                 this.allToolbar.Visibility = Visibility.Visible;
                 this.subToobar.Visibility = Visibility.Collapsed;

@@ -231,9 +231,7 @@ namespace Teleprompter.Core.Bussiness
                         // Each matching type needs a public parameterless constructor; a failure
                         // here skips the rest of that assembly, because the outer catch handles
                         // it.
-                        object Instance = Activator.CreateInstance(type);
-                        var BLEController = Instance as IController;
-                        if (BLEController is IController)
+                        if (Activator.CreateInstance(type) is IController BLEController)
                         {
                             BLEController.EventHandler = this;
                             try

@@ -91,7 +91,6 @@ namespace Teleprompter.Core.Bussiness
             }
             Microsoft.Office.Interop.Word.ApplicationClass WordApp = new Microsoft.Office.Interop.Word.ApplicationClass();
             object nullobj = System.Reflection.Missing.Value;
-            string fileName = path;
             WordApp.Visible = false;
 
             Microsoft.Office.Interop.Word.Document WordDoc = null;
@@ -102,8 +101,7 @@ namespace Teleprompter.Core.Bussiness
                 {
                     foreach (var item in setting.Contents)
                     {
-                        object ObjMissing = System.Reflection.Missing.Value;
-                        WordDoc.Paragraphs.Add(ref ObjMissing);
+                        WordDoc.Paragraphs.Add(ref nullobj);
                         WordDoc.Paragraphs.Last.Range.Text = item;
                     }
                 }
@@ -116,7 +114,7 @@ namespace Teleprompter.Core.Bussiness
             {
                 try
                 {
-                    WordDoc.SaveAs2(fileName, nullobj, nullobj,
+                    WordDoc.SaveAs2(path, nullobj, nullobj,
                                              nullobj, nullobj, nullobj, nullobj, nullobj,
                                              nullobj, nullobj, nullobj, nullobj, nullobj, nullobj, nullobj, nullobj);
                 }
@@ -223,17 +221,14 @@ namespace Teleprompter.Core.Bussiness
 
         public void CloseFile(FileItem file)
         {
-            string closeMsg = string.Empty;
             try
             {
                 Event(CloseFileEventFlag).Invoke(file);
                 openedFileItems.Remove(file);
-                closeMsg = "关闭";
             }
             catch (Exception e)
             {
                 ServicesModule<LogManager>.Instance.Error("Close File Failed!(" + e.Message + ")");
-                closeMsg = e.Message;
             }
             GC.Collect();
             GC.WaitForPendingFinalizers();

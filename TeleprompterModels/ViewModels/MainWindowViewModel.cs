@@ -128,12 +128,12 @@ namespace Teleprompter.Models.ViewModels
 
         private void OnErrorCallback(string msg)
         {
-            ErrorMessage = msg is string ? (string)msg : null;
+            ErrorMessage = msg;
         }
 
         private void OnMessageCallback(string msg)
         {
-            OperationMessage = msg is string ? (string)msg : null;
+            OperationMessage = msg;
         }
 
         private void OnSwitchLanguageCommandExecuted(string languages)

@@ -399,9 +399,7 @@ namespace Teleprompter.Models
                 var index = 0;
                 foreach (var content in contents)
                 {
-                    var item = new TextLineItemViewModel(index++, content);
-                    
-                    yield return item;
+                    yield return new TextLineItemViewModel(index++, content);
                 }
             }
 
@@ -537,7 +535,7 @@ namespace Teleprompter.Models
                 // Steps from 10 to 200 by 10, giving 20 entries where index = size / 10 - 1.
                 for (var i = MinFontSize; i <= MaxFontSize; i += FontSizeTransition)
                 {
-                    FontSizes.Add(new FontSize { Name = i.ToString(), Size = (float)i });
+                    FontSizes.Add(new FontSize { Name = i.ToString(), Size = i });
                 }
             }
             public System.Collections.ObjectModel.ObservableCollection<FontSize> FontSizes

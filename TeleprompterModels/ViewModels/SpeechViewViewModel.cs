@@ -180,7 +180,7 @@ namespace Teleprompter.Models.ViewModels
         {
             // The bookmarks are taken here, on the caller's thread that changes them; the save runs
             // on a pool thread, where the text viewer lines are read.
-            config.Marks = MarksTrack?.ToList() ?? null;
+            config.Marks = MarksTrack?.ToList();
             return await Task.Factory.StartNew(() =>
             {
                 ServicesModule.Instance.HandleMessage("DocumentModule", "SaveConfig", file, config);

@@ -44,7 +44,7 @@ namespace Teleprompter.View.Components
             // posRate is a percentage, so 50 becomes 0.5.
             double rate = posRate * 0.01f;
             // 上マージン = ユーザー設定比率の位置 - Viewの高さ
-            var space = new GridLength((double)(ActualHeight * rate - viewRow.Height.Value));
+            var space = new GridLength(ActualHeight * rate - viewRow.Height.Value);
             try
             {
                 // Any exception from the assignment is swallowed, and the top row keeps its

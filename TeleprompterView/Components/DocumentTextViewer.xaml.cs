@@ -379,8 +379,7 @@ namespace Teleprompter.View.Components
 
             foreach (var line in contents)
             {
-                var itemViewModel = new TextLineItemViewModel(index++, line);
-                yield return itemViewModel;
+                yield return new TextLineItemViewModel(index++, line);
             }
         }
 

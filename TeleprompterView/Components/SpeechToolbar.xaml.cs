@@ -506,7 +506,6 @@ namespace Teleprompter.View.Components
                 // Playback starts only when the payload is a double. Any other payload is ignored.
                 if (value is double)
                 {
-                    var speechSpeed = (double)value;
                     OnClickPlayBtn(this, new RoutedEventArgs());
                 }
             })); 

@@ -170,7 +170,7 @@ namespace TeleprompterView
         {
             DialogFactory.OpenRemoveHostoryItemByFileNotExistDialog(item, (o) =>
             {
-                this.Delete((FileItem)o);
+                this.Delete(o);
             });
         }
 
@@ -583,7 +583,7 @@ namespace TeleprompterView
 
         private async void OnClickSaveasMenuItemBtn(object sender, RoutedEventArgs e)
         {
-            var res = await OpenSaveAsDialog();
+            await OpenSaveAsDialog();
         }
         #endregion
 

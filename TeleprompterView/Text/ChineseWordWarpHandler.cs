@@ -21,7 +21,7 @@ namespace Teleprompter.View.Text
         protected override string HandleOverflow(StringBuilder stringBuilder, string content)
         {
             var sb = new StringBuilder(stringBuilder.ToString());
-            var size = (double)Border.FontSize;
+            var size = Border.FontSize;
             var len = stringBuilder.Length;
             var len2 = len - 1;
 

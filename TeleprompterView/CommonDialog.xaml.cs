@@ -19,12 +19,12 @@ namespace Teleprompter.View
         public static readonly SolidColorBrush ButtonBorderBrush = new SolidColorBrush(Color.FromRgb(91, 124, 253));
         public static readonly SolidColorBrush ButtonForegroundBrush = new SolidColorBrush(Colors.White);
 
-        public Style ButtonStyle1;
+        public Style ButtonStyle;
 
         public CommonDialog(string title, string conent, Dictionary<string, Action<object>> btns)
         {
             InitializeComponent();
-            ButtonStyle1 = FindResource("ButtonStyle") as Style;
+            ButtonStyle = FindResource("ButtonStyle") as Style;
             Title = title;
             _contentTB.Text = conent;
             // A null or empty button map falls back to a single OK button whose action just closes
@@ -57,9 +57,9 @@ namespace Teleprompter.View
                 // When the ButtonStyle resource is found, it is applied on top of the inline
                 // settings; the first button's colours are set afterwards and so still take
                 // effect.
-                if (ButtonStyle1 != null)
+                if (ButtonStyle != null)
                 {
-                    btn.Style = ButtonStyle1;
+                    btn.Style = ButtonStyle;
                 }
 
                 // Each button runs its action with the dialog as the argument, then always closes

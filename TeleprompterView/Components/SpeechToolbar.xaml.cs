@@ -721,7 +721,7 @@ namespace Teleprompter.View.Components
         /// <summary>
         /// This slider sets the play speed; its change is raised as PlaySpeedChanged.
         /// </summary>
-        private void OnPlayProgressChangedCallback(object sender, RoutedPropertyChangedEventArgs<double> e)
+        private void OnPlaySpeedChangedCallback(object sender, RoutedPropertyChangedEventArgs<double> e)
         {
             e.RoutedEvent = SpeechToolbar.PlaySpeedChangedEvent;
             RaiseEvent(e);

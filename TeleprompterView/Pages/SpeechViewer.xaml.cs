@@ -98,7 +98,7 @@ namespace Teleprompter.View.Pages
         /// <summary>
         /// Kept so the page holds the item it was built for. The view model gets the same instance.
         /// </summary>
-        private FileItem fileItems;
+        private FileItem fileItem;
 
         /// <summary>
         /// 预览器构造
@@ -109,7 +109,7 @@ namespace Teleprompter.View.Pages
             // Must run first: every named child used below (toolbar, bookmarkListView, editViewer,
             // documentTextViewer) is created by InitializeComponent.
             InitializeComponent();
-            fileItems = item;
+            fileItem = item;
             
             ((FrameworkEvent<object>)ServicesModule<ModuleManager>.Instance.Event("ControllerModule", "OnToBookmarkLine")).AddListener(OnToBookmarkLineCallback);
             ((FrameworkEvent<object>)ServicesModule<ModuleManager>.Instance.Event("ControllerModule", "OnSkip")).AddListener(OnOnSkipLineCallback);
